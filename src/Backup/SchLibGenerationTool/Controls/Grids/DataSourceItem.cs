@@ -1,0 +1,9 @@
+using System;
+
+namespace SchLibGenerationTool.Controls.Grids
+{
+    public abstract class DataSourceItem
+    {
+        public Guid Id { get; protected set; }
+    }
+}
