@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace SchLibGenerationTool.Import.ViewModel
+{
+    public class LineValuesCollection : List<LineValues>
+    {
+    }
+}
