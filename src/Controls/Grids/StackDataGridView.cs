@@ -605,7 +605,7 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
         {
             if (rowsCount > 0)
             {
-                var loScroll = this.FirstDisplayedCell.RowIndex;
+                var loScroll = this.FirstDisplayedScrollingRowIndex;
                 if (firstRowIndex < loScroll)
                 {
                     this.FirstDisplayedScrollingRowIndex = firstRowIndex;

@@ -85,14 +85,13 @@ namespace SchLibGenerationTool.Controls.Grids
 
         public Guid DataSourceRowId { get; set; }
 
-        public override DataGridViewElementStates GetState(int rowIndex)
+        /// <summary>
+        /// The rows of a collapsed group do not show.
+        /// </summary>
+        public override bool Visible
         {
-            if (!this.IsGroupRow && this.Group != null && this.Group.Collapsed)
-            {
-                return base.GetState(rowIndex) & DataGridViewElementStates.Selected;
-            }
-
-            return base.GetState(rowIndex);
+            get { return base.Visible && (this.IsGroupRow || this.Group == null || !this.Group.Collapsed); }
+            set { base.Visible = value; }
         }
 
         public bool IsIconHit(DataGridViewCellMouseEventArgs e)
