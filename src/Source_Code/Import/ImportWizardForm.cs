@@ -39,7 +39,7 @@ namespace SchLibGenerationTool.Import.View
                 }
 
                 this.columnComboBoxes.Add(name, comboBox);
-                columnsPanel.Controls.Add(new Label { Text = name, AutoSize = true, Anchor = AnchorStyles.Left });
+                columnsPanel.Controls.Add(new Label { Text = name, AutoSize = true, Anchor = AnchorStyles.Left | AnchorStyles.Top, Margin = new Padding(3, 6, 3, 0) });
                 columnsPanel.Controls.Add(comboBox);
             }
 

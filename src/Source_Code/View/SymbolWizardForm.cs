@@ -67,6 +67,17 @@ namespace SchLibGenerationTool.Source_Code.View
             this.moveUpButton.Click += (s, e) => this.viewModel.MoveUp(this.GetSelectedPositions());
             this.moveDownButton.Click += (s, e) => this.viewModel.MoveDown(this.GetSelectedPositions());
             this.closeButton.Click += (s, e) => this.Close();
+
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono raises the header click on the grid but does not pass it to the header cell, which sorts on .NET.
+                this.pinsGridView.ColumnHeaderMouseClick += (s, e) =>
+                {
+                    var column = this.pinsGridView.Columns[e.ColumnIndex];
+                    var order = this.pinsGridView.GetSortOrder(column.DataPropertyName);
+                    this.pinsGridView.Sort(column, order == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending);
+                };
+            }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
@@ -211,6 +222,10 @@ namespace SchLibGenerationTool.Source_Code.View
                 this.placeButton, this.placePartButton, this.clearButton, this.copyButton, this.pasteButton,
                 this.smartPasteButton, this.moveUpButton, this.moveDownButton, this.closeButton
             });
+            foreach (Control button in bottomPanel.Controls)
+            {
+                button.AutoSize = true;
+            }
 
             this.Text = "Symbol Wizard";
             this.Width = 860;
