@@ -1,4 +1,4 @@
-// Stand-in for the host program (Altium Designer): one empty SchLibDocument document, a button that runs
+// Stand-in for the host program (Altium Designer): one empty SchLib document, a button that runs
 // the plug-in's start command, and a listing of the library after each run.
 using System;
 using System.Drawing;
@@ -38,7 +38,7 @@ namespace Host
                 listing.Text = List(library, analytics);
             };
 
-            var form = new Form { Text = "Host - SchLibDocument", Width = 720, Height = 480 };
+            var form = new Form { Text = "Host - SchLib", Width = 720, Height = 480 };
             form.Controls.Add(listing);
             form.Controls.Add(button);
             Application.Run(form);

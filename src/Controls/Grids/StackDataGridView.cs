@@ -17,6 +17,8 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
 
         public ISortingProvider DefaultSortingProvider { get; set; }
 
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+
         private readonly IOutlookGridGroup groupTemplate = new OutlookgGridDefaultGroup();
         private List<DataSourceRow> dataSourceRows;
         private int fillGridReentry;
@@ -46,6 +48,16 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
             e.Column.HeaderCell = cell;
             e.Column.HeaderText = headerText;
             base.OnColumnAdded(e);
+        }
+
+        protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnColumnHeaderMouseClick(e);
+            // Mono raises the header click on the grid but does not pass it to the header cell, which sorts on .NET.
+            if (IsMono && this.Columns[e.ColumnIndex].HeaderCell is DataGridViewSortHeaderCell cell)
+            {
+                cell.ToggleSort();
+            }
         }
 
         protected override void OnCellContentDoubleClick(DataGridViewCellEventArgs e)

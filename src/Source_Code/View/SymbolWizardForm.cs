@@ -68,16 +68,6 @@ namespace SchLibGenerationTool.Source_Code.View
             this.moveDownButton.Click += (s, e) => this.viewModel.MoveDown(this.GetSelectedPositions());
             this.closeButton.Click += (s, e) => this.Close();
 
-            if (Type.GetType("Mono.Runtime") != null)
-            {
-                // Mono raises the header click on the grid but does not pass it to the header cell, which sorts on .NET.
-                this.pinsGridView.ColumnHeaderMouseClick += (s, e) =>
-                {
-                    var column = this.pinsGridView.Columns[e.ColumnIndex];
-                    var order = this.pinsGridView.GetSortOrder(column.DataPropertyName);
-                    this.pinsGridView.Sort(column, order == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending);
-                };
-            }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
@@ -161,13 +151,13 @@ namespace SchLibGenerationTool.Source_Code.View
         {
             var pinRows = this.pinsGridView.Rows.OfType<OutlookGridRow>().Where(m => !m.IsGroupRow).ToList();
             return this.pinsGridView.SelectedCells.Cast<DataGridViewCell>()
-                .Where(m => pinRows.Contains(m.OwningRow as OutlookGridRow))
                 .Select(m => new Cell
                 {
-                    RowIndex = pinRows.IndexOf((OutlookGridRow) m.OwningRow),
+                    RowIndex = pinRows.IndexOf(m.OwningRow as OutlookGridRow),
                     ColumnIndex = m.ColumnIndex,
                     Value = m.FormattedValue
                 })
+                .Where(m => m.RowIndex >= 0)
                 .ToList();
         }
 

@@ -46,6 +46,11 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
         protected override void OnMouseClick( DataGridViewCellMouseEventArgs e )
         {
             base.OnMouseClick( e );
+            ToggleSort();
+        }
+
+        internal void ToggleSort()
+        {
             var column = DataGridView.Columns[ColumnIndex];
             if ( column.SortMode == DataGridViewColumnSortMode.Programmatic &&
                  !string.IsNullOrEmpty( column.DataPropertyName ) )
