@@ -32,6 +32,21 @@ namespace SchLibGenerationTool.Tests
         }
 
         [Fact]
+        public void CloseCancelsAChangeThatHasNotRunYet()
+        {
+            Library.Open();
+            var viewModel = Library.Wizard(4, PinLayoutStyles.SingleInLine);
+            var before = Designators(viewModel);
+
+            viewModel.PinNumber = 6;
+            viewModel.Close();
+            System.Threading.Thread.Sleep(1000);
+
+            Assert.Equal("1,2,3,4", before);
+            Assert.Equal(before, Designators(viewModel));
+        }
+
+        [Fact]
         public void MoveUpAndDownStayWithinTheGroup()
         {
             Library.Open();

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
 using DXP;
+using EDP;
 using SCH;
 using SchLibGenerationTool.Model;
 using SchLibGenerationTool.Source_Code.Controls.Grids;
@@ -47,6 +48,35 @@ namespace SchLibGenerationTool.Tests
             Assert.Equal(new[] { "1", "2", "3", "4" }, left.Select(m => m.Designator));
             Assert.Equal(new[] { "5", "6", "7", "8" }, right.Select(m => m.Designator));
             Assert.Contains("SymbolGeneratorStyle=DualInLine", ((AnalyticsMonitor) DXP.GlobalVars.AnalyticsMonitor).Tracked);
+        }
+
+        [Fact]
+        public void APinEditedInTheGridIsPlacedWithItsNameAndElectricalType()
+        {
+            var library = Library.Open();
+            object designator = null;
+            Library.WhileModal<SymbolWizardForm>(Commands.SymbolWizard, form =>
+            {
+                var grid = Library.Find<StackDataGridView>(form, "pinsGridView");
+                var place = Library.Find<Button>(form, "placeButton");
+                if (grid.Rows.Count == 0 || !place.Enabled)
+                {
+                    return false;
+                }
+
+                var row = grid.Rows[1];
+                designator = row.Cells["Designator"].Value;
+                row.Cells["DisplayName"].Value = "VCC";
+                var electrical = row.Cells["ElectricalType"];
+                electrical.Value = electrical.ParseFormattedValue("eElectricPower", electrical.InheritedStyle, null, null);
+                place.PerformClick();
+                Library.Find<Button>(form, "closeButton").PerformClick();
+                return true;
+            });
+
+            var pin = Library.Pins(library, 1).Single(m => Equals(m.Designator, designator));
+            Assert.Equal("VCC", pin.Name);
+            Assert.Equal(TPinElectrical.eElectricPower, pin.Electrical);
         }
 
         [Fact]
