@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using SCH;
 using SchLibGenerationTool.Model;
+using SchLibGenerationTool.SchLib;
 using SchLibGenerationTool.Source_Code.ViewModel;
 using Xunit;
 
@@ -60,6 +62,42 @@ namespace SchLibGenerationTool.Tests
             Assert.Equal(8, viewModel.PinNumber);
             Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8" }, pins.Select(m => m.Designator));
             Assert.Equal(sides, pins.Select(m => m.Side));
+        }
+
+        [Theory]
+        [InlineData(16, PinLayoutStyles.DualInLine)]
+        [InlineData(8, PinLayoutStyles.Connector)]
+        [InlineData(16, PinLayoutStyles.ConnectorZigZag)]
+        public void ReopeningTellsTheStyleByDesignatorNumbersAndPlacesTheSameSymbolAgain(int pinNumber, PinLayoutStyles style)
+        {
+            var library = Library.Open();
+            Library.Wizard(pinNumber, style).Place();
+
+            var viewModel = new SymbolWizardViewModel();
+            Assert.Equal(pinNumber, viewModel.Pins.Count);
+            Assert.Equal(style, viewModel.SelectedPinLayoutStyle);
+
+            viewModel.Place();
+            Func<int, string[]> locations = part => Library.Pins(library, part).OrderBy(m => m.Designator)
+                .Select(m => m.Designator + "@" + m.Location.GetX() + "," + m.Location.GetY()).ToArray();
+            Assert.Equal(locations(1), locations(2));
+        }
+
+        [Fact]
+        public void HelpersFindEveryObjectOfTheTypeAmongOthers()
+        {
+            var library = Library.Open();
+            Library.Wizard(4, PinLayoutStyles.SingleInLine).Place();
+            var component = library.Components.Single();
+
+            var count = 0;
+            component.ItemAction<ISch_Pin>(new TObjectSet(), m =>
+            {
+                count++;
+                return false;
+            });
+            Assert.Equal(4, count);
+            Assert.Equal(4, library.GetList<ISch_Pin>(null).Count);
         }
     }
 }

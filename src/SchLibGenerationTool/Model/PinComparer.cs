@@ -52,7 +52,7 @@ namespace SchLibGenerationTool.Model
 			return CompareFirstAsNumber(x.Designator, y.Designator);
 		}
 
-		private static int CompareFirstAsNumber(string x, string y)
+		internal static int CompareFirstAsNumber(string x, string y)
 		{
 			var firstDigitX = 0;
 			var firstDigitY = 0;

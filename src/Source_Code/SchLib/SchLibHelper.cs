@@ -153,18 +153,19 @@ namespace SchLibGenerationTool.SchLib
             {
                 iterator.SetState_IterationDepth(2);
                 iterator.AddFilter_ObjectSet(objectIdList);
-                var value = iterator.FirstSchObject() as T;
+                var schObject = iterator.FirstSchObject();
 
-                while (value != null)
+                while (schObject != null)
                 {
-                    var outcome = func(value);
+                    var value = schObject as T;
+                    var outcome = value != null && func(value);
 
                     if (outcome)
                     {
                         break;
                     }
 
-                    value = iterator.NextSchObject() as T;
+                    schObject = iterator.NextSchObject();
                 }
             }
             finally
@@ -213,16 +214,17 @@ namespace SchLibGenerationTool.SchLib
                 iterator.SetState_IterationDepth(2);
                 iterator.AddFilter_ObjectSet(objectIdList);
 
-                var component = iterator.FirstSchObject() as T;
+                var schObject = iterator.FirstSchObject();
 
-                while (component != null)
+                while (schObject != null)
                 {
-                    if (accept || func(component))
+                    var component = schObject as T;
+                    if (component != null && (accept || func(component)))
                     {
                         list.Add(component);
                     }
 
-                    component = iterator.NextSchObject() as T;
+                    schObject = iterator.NextSchObject();
                 }
             }
             finally

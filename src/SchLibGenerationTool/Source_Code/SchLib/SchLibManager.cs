@@ -103,6 +103,16 @@ namespace SchLibGenerationTool.Source_Code.SchLib
 			if (pins.Count > 0)
 			{
 				result.PinLayoutStyle = DefinePinLayoutStyles(pinsList, rights);
+				if (result.PinLayoutStyle == PinLayoutStyles.Connector || result.PinLayoutStyle == PinLayoutStyles.ConnectorZigZag)
+				{
+					//connectors place their right pins from the top: number them that way
+					var rightPins = pinsList.Where(m => m.Side == Sides.Right).ToList();
+					var positions = rightPins.Select(m => m.Position).Reverse().ToList();
+					for (var i = 0; i < rightPins.Count; i++)
+					{
+						rightPins[i].Position = positions[i];
+					}
+				}
 			}
 
 			return result;
@@ -186,7 +196,7 @@ namespace SchLibGenerationTool.Source_Code.SchLib
 						}
 						else
 						{
-							var rightOrder = rights.OrderBy(m => m.Key).Select(m => m.Value).ToList();
+							var rightOrder = rights.OrderBy(m => m.Key, Comparer<string>.Create(PinComparer.CompareFirstAsNumber)).Select(m => m.Value).ToList();
 
 							if (rightOrder.Last() > rightOrder.First())
 							{
@@ -194,8 +204,9 @@ namespace SchLibGenerationTool.Source_Code.SchLib
 							}
 							else
 							{
-								if (string.CompareOrdinal(list.Last(m => m.Side == Sides.Left).Designator,
-									    list.First(m => m.Side == Sides.Right).Designator) > 0)
+								//a connector's right side goes on from the bottom left pin, a zig-zag's starts at 2
+								if (PinComparer.Compare(list.Last(m => m.Side == Sides.Left),
+									    list.Last(m => m.Side == Sides.Right), "Designator") < 0)
 								{
 									result = PinLayoutStyles.Connector;
 								}
