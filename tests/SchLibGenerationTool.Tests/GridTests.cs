@@ -1,4 +1,8 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using SchLibGenerationTool.Controls.Grids;
 using SchLibGenerationTool.Model;
@@ -71,6 +75,50 @@ namespace SchLibGenerationTool.Tests
                 grid.ClearGroups();
                 Assert.Equal("B,10,2,A,3", Rows(grid));
             }
+        }
+
+        [Fact]
+        public void MouseDownOnTheCurrentEmptyCheckBoxWithSeveralRowsSelectedChecksIt()
+        {
+            using (var form = new Form())
+            {
+                var grid = Grid(form);
+                grid.Columns.Add(new DataGridViewCheckBoxColumn { Name = "Check" });
+                grid.DataSource = grid.DataSource;
+                var cell = grid.Rows[1].Cells["Check"];
+                grid.CurrentCell = cell;
+                grid.Rows[2].Cells[0].Selected = true;
+
+                var left = new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0);
+                typeof(StackDataGridView).GetMethod("OnCellMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(cell.ColumnIndex, 1, 2, 2, left) });
+                Assert.Equal(true, cell.Value);
+            }
+        }
+
+        [Fact]
+        public void GroupsAndRowsCompareByTheirValuesWithEmptyCellsFirst()
+        {
+            Assert.True(new OutlookgGridDefaultGroup { Value = "A" }.CompareTo(new OutlookgGridDefaultGroup { Value = "B" }) < 0);
+            Assert.Equal(0, new OutlookgGridDefaultGroup { Value = "A" }.CompareTo("A"));
+
+            var rows = new[] { "B", null }.Select(m =>
+            {
+                var row = new OutlookGridRow();
+                row.Cells.Add(new DataGridViewTextBoxCell { Value = m });
+                return row;
+            }).ToArray();
+            Array.Sort(rows, new OutlookGridRowComparer(0, ListSortDirection.Ascending));
+            Assert.Null(rows[0].Cells[0].Value);
+        }
+
+        [Fact]
+        public void ComboColumnClonesItsLayout()
+        {
+            var column = new DataGridViewComboColumn { Width = 77, ReadOnly = true, Visible = false };
+            column.DefaultCellStyle.BackColor = Color.Red;
+            var clone = (DataGridViewComboColumn) column.Clone();
+            Assert.Equal(new object[] { 77, true, false, Color.Red }, new object[] { clone.Width, clone.ReadOnly, clone.Visible, clone.DefaultCellStyle.BackColor });
         }
     }
 }

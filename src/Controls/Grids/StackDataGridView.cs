@@ -325,11 +325,11 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
                 return;
             }
 
-            if (this.SelectedCells.OfType<DataGridViewCell>().GroupBy(x => x.OwningRow).Count() > 1 && this.Rows[e.RowIndex].Cells[e.ColumnIndex] == this.CurrentCell)
+            if (e.ColumnIndex >= 0 && this.SelectedCells.OfType<DataGridViewCell>().GroupBy(x => x.OwningRow).Count() > 1 && this.Rows[e.RowIndex].Cells[e.ColumnIndex] == this.CurrentCell)
             {
                 if (!this.CurrentCell.ReadOnly && this.CurrentCell is DataGridViewCheckBoxCell)
                 {
-                    this.CurrentCell.Value = !(bool)this.CurrentCell.Value;
+                    this.CurrentCell.Value = !Convert.ToBoolean(this.CurrentCell.Value);
                 }
                 return;
             }

@@ -48,7 +48,7 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
             if (DataGridView.EditingControl is DataGridViewComboEditingControl control)
             {
                 control.ItemSize = new Size(DataGridView.Columns[ColumnIndex].Width, Size.Height);
-                control.Items = Items.Select(m => m.DisplayName).ToList();
+                control.Items = Items?.Select(m => m.DisplayName).ToList();
             }
         }
 

@@ -56,6 +56,13 @@ namespace SchLibGenerationTool.Source_Code.Controls.Grids
             dataGridViewColumn.AutoSizeMode = AutoSizeMode;
             dataGridViewColumn.SortMode = SortMode;
             dataGridViewColumn.FillWeight = FillWeight;
+            dataGridViewColumn.Width = Width;
+            dataGridViewColumn.Visible = Visible;
+            dataGridViewColumn.ReadOnly = ReadOnly;
+            if (HasDefaultCellStyle)
+            {
+                dataGridViewColumn.DefaultCellStyle = new DataGridViewCellStyle(DefaultCellStyle);
+            }
         }
 
         public List<ComboBoxItem> Items

@@ -22,7 +22,7 @@ namespace SchLibGenerationTool.Controls.Grids
         {
             OutlookGridRow r1 = (OutlookGridRow)x;
             OutlookGridRow r2 = (OutlookGridRow)y;
-            int result = String.Compare(r1.Cells[this.columnIndex].Value.ToString(), r2.Cells[this.columnIndex].Value.ToString());
+            int result = String.Compare(Convert.ToString(r1.Cells[this.columnIndex].Value), Convert.ToString(r2.Cells[this.columnIndex].Value));
             return (this.direction == ListSortDirection.Ascending) ? result : -result;
         }
     }
@@ -67,7 +67,7 @@ namespace SchLibGenerationTool.Controls.Grids
 
         public int CompareTo(object obj)
         {
-            return String.Compare(string.Format("{0}", obj), this.Value, StringComparison.Ordinal);
+            return String.Compare(this.Value, string.Format("{0}", obj is IOutlookGridGroup group ? group.Value : obj), StringComparison.Ordinal);
         }
     }
 
