@@ -38,6 +38,7 @@ namespace SchLibGenerationTool.Tests
 
             Clipboard.SetText("eElectricOutput\r\nNotAType");
             Assert.False(viewModel.PastePins());
+            Assert.All(viewModel.Pins, m => Assert.Equal(TPinElectrical.eElectricInput, m.ElectricalType));
 
             viewModel.SelectedCells = new List<Cell> { new Cell { RowIndex = 0, ColumnIndex = 0 } };
             Clipboard.SetText("1\tg\t1\tn\teElectricIO\td\tLeft\textra");

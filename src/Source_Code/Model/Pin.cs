@@ -28,5 +28,13 @@ namespace SchLibGenerationTool.Source_Code.Model
         public string Description { get; set; }
 
         public Sides Side { get; set; }
+
+        /// <summary>
+        ///     A copy of the pin, with the same id.
+        /// </summary>
+        public Pin Clone()
+        {
+            return (Pin) MemberwiseClone();
+        }
     }
 }

@@ -325,7 +325,7 @@ namespace SchLibGenerationTool.Source_Code.ViewModel
 
                     pins.Add(CreateNewPin(pinIndex + 1));
                 }
-                var currentPin = pins[pinIndex];
+                var currentPin = pins[pinIndex] = pins[pinIndex].Clone();
                 if (line.Count > maxColumns)
                 {
                     isError = true;
